@@ -551,6 +551,66 @@ namespace QSFP_DD
             return q.Average();
         }
 
+        /// <summary>
+        /// Signed 16-bit value at offset of the module, high byte first, in 1/256 degrees C.
+        /// </summary>
+        public float TemperatureMeasurement(byte module, byte offset)
+        {
+            byte[] data = connection.I2CRead(module, offset);
+            return (short)((data[0] << 8) | data[1]) / 256f;
+        }
+
+        /// <summary>
+        /// Current the board senses on the module's slot, in A, kept in currData.
+        /// </summary>
+        public double GetCurrent_sens(byte module)
+        {
+            currData = connection.GetCurrent_sens(module);
+            return currData;
+        }
+
+        /// <summary>
+        /// Module supply voltage, bytes 16-17 in 100 uV units, in V, kept in voltData.
+        /// </summary>
+        public float SuplyVoltageMeasurements(byte module)
+        {
+            voltData = connection.ReadXBuffer(module, 0x10) / 10000f;
+            return voltData;
+        }
+
+        /// <summary>
+        /// The module's own current report, read from the page the monitor has just selected (page
+        /// 3): the 16-bit value at offset 156, after the temperatures at 150-154, in mA. Kept in
+        /// mod_currData[module], in A.
+        /// </summary>
+        public float modCurrentMeasurement(byte module)
+        {
+            mod_currData[module] = connection.ReadXBuffer(module, 156) / 1000f;
+            return mod_currData[module];
+        }
+
+        /// <summary>
+        /// Asks the monitor loop to idle and returns once it does (threadIsSleep). While waiting,
+        /// the window's dispatcher keeps running, since the monitor thread may be waiting on it to
+        /// set a label.
+        /// </summary>
+        public void PauseMonitor()
+        {
+            threadIsSleep = false;
+            while (!threadIsSleep)
+            {
+                // Set again on every turn: a handler run by the dispatcher below may resume.
+                requestSleep = true;
+                Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
+                Thread.Sleep(1);
+            }
+        }
+
+        public void ResumeMonitor()
+        {
+            requestSleep = false;
+        }
+
 
         //****Update PMDI Values All - Event Handler****
         public void StartLogging_all()
@@ -947,6 +1007,131 @@ namespace QSFP_DD
             catch (Exception)
             {
             }
+        }
+
+        private void timer_Elapsed4(object sender, EventArgs e)
+        {
+            LogModule(3, b_startLog4, b_showLog4);
+        }
+
+        private void timer_Elapsed5(object sender, EventArgs e)
+        {
+            LogModule(4, b_startLog5, b_showLog5);
+        }
+
+        private void timer_Elapsed6(object sender, EventArgs e)
+        {
+            LogModule(5, b_startLog6, b_showLog6);
+        }
+
+        private void timer_Elapsed7(object sender, EventArgs e)
+        {
+            LogModule(6, b_startLog7, b_showLog7);
+        }
+
+        private void timer_Elapsed8(object sender, EventArgs e)
+        {
+            LogModule(7, b_startLog8, b_showLog8);
+        }
+
+        /// <summary>
+        /// Per-tick sampling for one module slot, as timer_Elapsed1..3 do for slots 0 to 2.
+        /// </summary>
+        private void LogModule(int slot, Button startButton, Button showButton)
+        {
+            byte module = (byte)slot;
+            secElapsed[slot] += interval[slot];
+            PauseMonitor();
+            switch (modType)
+            {
+                case moduleType.N400G_4x400:
+                case moduleType.N100G_4x200:
+                case moduleType.N100G_2x400:
+                    {
+                        connection.I2CWrite(module, 127, 3);
+                        tempValuesLog1[slot].Add(TemperatureMeasurement(module, 150));
+                        tempValuesLog2[slot].Add(TemperatureMeasurement(module, 152));
+                        tempValuesLog3[slot].Add(TemperatureMeasurement(module, 154));
+                        tempValuesLog4[slot].Add(TemperatureMeasurement(module, 14));
+                        break;
+                    }
+                case default(moduleType):
+                    {
+                        tempValuesLog1[slot].Add(TemperatureMeasurement(module, 22));
+                        tempValuesLog2[slot].Add(TemperatureMeasurement(module, 24));
+                        tempValuesLog3[slot].Add(TemperatureMeasurement(module, 30));
+                        tempValuesLog4[slot].Add(TemperatureMeasurement(module, 32));
+                        break;
+                    }
+            }
+            contCurrSens[slot].Add(GetCurrent_sens(module));
+            modVoltSens[slot].Add(SuplyVoltageMeasurements(module));
+            for (int j = 0; j < contCurrSens[slot].Count; j++)
+            {
+                pwrAverage[slot].Add(SMA(pulseQueues.ElementAt(slot), contCurrSens[slot][j] * modVoltSens[slot][j]));
+            }
+            timeValues[slot].Add((double)secElapsed[slot]);
+            if (secElapsed[slot] > duration[slot] - interval[slot])
+            {
+                logTimers[slot].Enabled = false;
+                startButton.IsEnabled = true;
+                showButton.IsEnabled = true;
+            }
+            ResumeMonitor();
+        }
+
+        /// <summary>
+        /// Starts logging one module slot with the interval and duration of the logging inputs, or,
+        /// with cancel, stops that slot's log.
+        /// </summary>
+        private System.Threading.Tasks.Task StartLogAsync(int slot, bool cancel = false)
+        {
+            Button[] showButtons = { b_showLog1, b_showLog2, b_showLog3, b_showLog4, b_showLog5, b_showLog6, b_showLog7, b_showLog8 };
+            if (cancel)
+            {
+                logTimers[slot].Enabled = false;
+                showButtons[slot].IsEnabled = true;
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+            int intervalValue, durationValue;
+            // The same checks and message as b_startLog_all_Click.
+            if (!int.TryParse(txt_interval_all.Text, out intervalValue))
+            {
+                MessageBox.Show("Please enter a valid value.", "Invalid input", MessageBoxButton.OK, MessageBoxImage.Warning);
+                txt_interval_all.Text = "";
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+            if (!int.TryParse(txt_duration_all.Text, out durationValue))
+            {
+                MessageBox.Show("Please enter a valid value.", "Invalid input", MessageBoxButton.OK, MessageBoxImage.Warning);
+                txt_duration_all.Text = "";
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+            tempValuesLog1[slot].Clear();
+            tempValuesLog2[slot].Clear();
+            tempValuesLog3[slot].Clear();
+            tempValuesLog4[slot].Clear();
+            modVoltSens[slot].Clear();
+            pwrAverage[slot].Clear();
+            contCurrSens[slot].Clear();
+            timeValues[slot].Clear();
+            interval[slot] = intervalValue;
+            // cb_duration_all: 0 = seconds, 1 = minutes, 2 = hours.
+            duration[slot] = durationValue * new int[] { 1, 60, 3600 }[cb_duration_all.SelectedIndex];
+            secElapsed[slot] = 0;
+            showButtons[slot].IsEnabled = false;
+            switch (slot)
+            {
+                case 0: logStartTime1 = DateTime.Now; StartLogging1(); break;
+                case 1: logStartTime2 = DateTime.Now; StartLogging2(); break;
+                case 2: logStartTime3 = DateTime.Now; StartLogging3(); break;
+                case 3: logStartTime4 = DateTime.Now; StartLogging4(); break;
+                case 4: logStartTime5 = DateTime.Now; StartLogging5(); break;
+                case 5: logStartTime6 = DateTime.Now; StartLogging6(); break;
+                case 6: logStartTime7 = DateTime.Now; StartLogging7(); break;
+                case 7: logStartTime8 = DateTime.Now; StartLogging8(); break;
+            }
+            return System.Threading.Tasks.Task.CompletedTask;
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using ZedGraph;
 using QSFP_DD.Wrapper;
-using QSFP_DD.Properties;
 
 namespace QSFP_DD
 {
@@ -128,13 +127,42 @@ namespace QSFP_DD
                 if (!connection.IsConnected())
                 {
                     this.b_connect.Content = "Initialize";
-                    this.elps_connection.Fill = RedBrush;
+                    this.elps_connection.Fill = red;
                 }
                 else
                 {
                     this.b_connect.Content = "Disconnect";
                     this.elps_connection.Fill = Brushes.LimeGreen;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Connects the board chosen in cb_usb when none is connected, otherwise disconnects it.
+        /// Monitoring runs only while connected.
+        /// </summary>
+        private void b_connect_Click(object sender, RoutedEventArgs e)
+        {
+            if (!connection.IsConnected())
+            {
+                if (!connection.Connect())
+                {
+                    MessageBox.Show("Could not connect to the device.", "Error connecting", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                usbConTimesLost = 0;
+                isConnected = true;
+                this.b_connect.Content = "Disconnect";
+                this.elps_connection.Fill = Brushes.LimeGreen;
+                ResumeMonitor();
+            }
+            else
+            {
+                PauseMonitor();
+                connection.Disconnect();
+                isConnected = false;
+                this.b_connect.Content = "Initialize";
+                this.elps_connection.Fill = red;
             }
         }
 
@@ -322,6 +350,149 @@ namespace QSFP_DD
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
+        }
+
+        private void b_ReadSingleByte_Click(object sender, RoutedEventArgs e)
+        {
+            ASYNC_ReadSingleByte(tb_ByteAddressDecimal, tb_SingleByteMEmoryContentbinary);
+        }
+
+        private void b_WriteSingleByte_Click(object sender, RoutedEventArgs e)
+        {
+            ASYNC_WriteSingleByte(tb_ByteAddressDecimal, tb_SingleByteHexadecimal);
+        }
+
+        /// <summary>
+        /// Reads the byte at the decimal address (0-255) of the first box from the selected module
+        /// and shows it in binary in the second box, in hex and as a character.
+        /// </summary>
+        private void ASYNC_ReadSingleByte(TextBox addressBox, TextBox binaryBox)
+        {
+            byte address;
+            if (!byte.TryParse(addressBox.Text, out address))
+            {
+                MessageBox.Show("Please enter an address between 0 and 255.", "Invalid input", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            PauseMonitor();
+            byte value = connection.I2CRead(address)[0];
+            ResumeMonitor();
+            binaryBox.Text = Convert.ToString(value, 2).PadLeft(8, '0');
+            tb_SingleByteHexadecimal.Text = value.ToString("X2");
+            tb_SingleByteASCII.textBox.Text = ((char)value).ToString();
+        }
+
+        /// <summary>
+        /// Writes the hex value of the second box at the decimal address of the first box of the
+        /// selected module.
+        /// </summary>
+        private void ASYNC_WriteSingleByte(TextBox addressBox, TextBox hexBox)
+        {
+            byte address, value;
+            if (!byte.TryParse(addressBox.Text, out address) || !byte.TryParse(hexBox.Text, System.Globalization.NumberStyles.HexNumber, null, out value))
+            {
+                MessageBox.Show("Please enter an address between 0 and 255 and a hex value between 00 and FF.", "Invalid input", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            PauseMonitor();
+            connection.I2CWrite(address, value);
+            ResumeMonitor();
+        }
+
+        /// <summary>
+        /// Writes one byte of the selected module.
+        /// </summary>
+        private void I2CWrite(int register, int value)
+        {
+            connection.I2CWrite((byte)register, (byte)value);
+        }
+
+        /// <summary>
+        /// The byte value of the grid's hex text, e.g. "1F" gives 31.
+        /// </summary>
+        private int StringIntoValue(string hexText)
+        {
+            return byte.Parse(hexText, System.Globalization.NumberStyles.HexNumber);
+        }
+
+        /// <summary>
+        /// Field names of the SFF-8636 lower page (rows 0-127) and page 00 (rows 128-255).
+        /// </summary>
+        private static readonly (int first, int last, string name)[] sff8636Fields =
+        {
+            (0, 0, "Identifier"), (1, 2, "Status"), (3, 5, "Channel status interrupt flags"),
+            (6, 8, "Module monitor interrupt flags"), (9, 21, "Channel monitor interrupt flags"),
+            (22, 23, "Temperature"), (26, 27, "Supply voltage"), (30, 33, "Vendor specific"),
+            (34, 41, "Rx input power"), (42, 49, "Tx bias"), (50, 57, "Tx output power"),
+            (86, 86, "Tx disable"), (87, 87, "Rx rate select"), (88, 88, "Tx rate select"),
+            (89, 92, "Rx application select"), (93, 93, "Power control"), (94, 97, "Tx application select"),
+            (98, 98, "CDR control"), (99, 99, "Control"), (100, 106, "Masks"), (108, 109, "Propagation delay"),
+            (110, 110, "Advanced low power mode"), (113, 113, "Device properties"),
+            (119, 122, "Password change entry area"), (123, 126, "Password entry area"), (127, 127, "Page select"),
+            (128, 128, "Identifier"), (129, 129, "Extended identifier"), (130, 130, "Connector type"),
+            (131, 138, "Specification compliance"), (139, 139, "Encoding"), (140, 140, "Nominal bit rate"),
+            (141, 141, "Extended rate select compliance"), (142, 142, "Length (SMF)"), (143, 143, "Length (OM3)"),
+            (144, 144, "Length (OM2)"), (145, 145, "Length (OM1)"), (146, 146, "Length (copper or OM4)"),
+            (147, 147, "Device technology"), (148, 163, "Vendor name"), (164, 164, "Extended module"),
+            (165, 167, "Vendor OUI"), (168, 183, "Vendor part number"), (184, 185, "Vendor revision"),
+            (186, 187, "Wavelength or copper attenuation"), (188, 189, "Wavelength tolerance"),
+            (190, 190, "Maximum case temperature"), (191, 191, "CC_BASE"), (192, 192, "Link codes"),
+            (193, 195, "Options"), (196, 211, "Vendor serial number"), (212, 219, "Date code"),
+            (220, 220, "Diagnostic monitoring type"), (221, 221, "Enhanced options"),
+            (222, 222, "Extended nominal bit rate"), (223, 223, "CC_EXT"), (224, 255, "Vendor specific")
+        };
+
+        /// <summary>
+        /// Field names of the CMIS lower page (rows 0-127) and page 00 (rows 128-255).
+        /// </summary>
+        private static readonly (int first, int last, string name)[] cmisFields =
+        {
+            (0, 0, "Identifier"), (1, 1, "CMIS revision"), (2, 2, "Memory model"), (3, 3, "Module state"),
+            (4, 7, "Flags summary"), (8, 13, "Module flags"), (14, 15, "Module temperature"),
+            (16, 17, "Supply voltage"), (18, 19, "Aux 1 monitor"), (20, 21, "Aux 2 monitor"),
+            (22, 23, "Aux 3 monitor"), (24, 25, "Custom monitor"), (26, 30, "Module global controls"),
+            (31, 36, "Module level masks"), (37, 38, "CDB status"), (39, 40, "Active firmware version"),
+            (41, 41, "Module fault information"), (85, 85, "Media type"), (86, 117, "Application descriptors"),
+            (118, 121, "Password change entry area"), (122, 125, "Password entry area"), (126, 126, "Bank select"),
+            (127, 127, "Page select"),
+            (128, 128, "Identifier"), (129, 144, "Vendor name"), (145, 147, "Vendor OUI"),
+            (148, 163, "Vendor part number"), (164, 165, "Vendor revision"), (166, 181, "Vendor serial number"),
+            (182, 189, "Date code"), (190, 199, "CLEI code"), (200, 200, "Module power class"),
+            (201, 201, "Maximum power"), (202, 202, "Cable assembly link length"), (203, 203, "Connector type"),
+            (204, 209, "Copper cable attenuation"), (210, 210, "Media lane information"),
+            (211, 211, "Cable assembly information"), (212, 212, "Media interface technology"),
+            (222, 222, "Page checksum"), (223, 255, "Custom")
+        };
+
+        /// <summary>
+        /// Column 4 of msaTable: the SFF-8636 field names.
+        /// </summary>
+        private void FillMSADescription()
+        {
+            FillDescription(sff8636Fields);
+        }
+
+        /// <summary>
+        /// Column 4 of msaTable: the CMIS field names.
+        /// </summary>
+        private void FillMSADiscription_CMIS()
+        {
+            FillDescription(cmisFields);
+        }
+
+        private void FillDescription((int first, int last, string name)[] fields)
+        {
+            for (int i = 0; i < msaTable.Rows.Count; i++)
+            {
+                msaTable.Rows[i][4] = "";
+            }
+            foreach (var field in fields)
+            {
+                for (int i = field.first; i <= field.last; i++)
+                {
+                    msaTable.Rows[i][4] = field.name;
+                }
+            }
         }
     }
 }

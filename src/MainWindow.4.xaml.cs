@@ -98,9 +98,9 @@ namespace QSFP_DD
                 // labels in column one.
                 sGrid.WriteLine(",Module 1, Module 2, Module 3, Module 4, Module 5, Module 6, Module 7, Module 8");
 
-                // The power spot table is only written for QSFP_DD boards. For other module types
+                // The power spot table is only written for the ML4062_TL2 type. For other module types
                 // the file goes straight from the module header to the sample table.
-                if (this.modType == ModuleType.QSFP_DD)
+                if (this.modType == moduleType.ML4062_TL2)
                 {
                     isModulePresent = CheckInsertedModules();
                     for (int i = 0; i < 8; i++)

@@ -3,7 +3,6 @@ using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 using ZedGraph;
-using NI6229;
 using System.Timers;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
@@ -147,6 +146,115 @@ namespace QSFP_DD
         private void b_LogFile_all_Click(object sender, RoutedEventArgs e)
         {
             CreateLogFile();
+        }
+
+        // Start Log MODULE 1
+        private void b_startLog1_Click(object sender, RoutedEventArgs e)
+        {
+            // The button toggles. When the module's log is already active, StartLogAsync is called
+            // with true instead.
+            switch (logTimers[0] != null && logTimers[0].Enabled)
+            {
+                case false:                    
+                    _ = StartLogAsync(0);
+                    break;
+                default:
+                    _ = StartLogAsync(0, true);
+                    break;
+            }
+        }
+
+        private void b_startLog2_Click(object sender, RoutedEventArgs e)
+        {
+            switch (logTimers[1] != null && logTimers[1].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(1);
+                    break;
+                default:
+                    _ = StartLogAsync(1, true);
+                    break;
+            }
+        }
+
+        private void b_startLog3_Click(object sender, RoutedEventArgs e)
+        {
+            switch (logTimers[2] != null && logTimers[2].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(2);
+                    break;
+                default:
+                    _ = StartLogAsync(2, true);
+                    break;
+            }
+        }
+
+        private void b_startLog4_Click(object sender, RoutedEventArgs e)
+        {
+
+            switch (logTimers[3] != null && logTimers[3].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(3);
+                    break;
+                default:
+                    _ = StartLogAsync(3, true);
+                    break;
+            }
+        }
+
+        private void b_startLog5_Click(object sender, RoutedEventArgs e)
+        {
+            switch (logTimers[4] != null && logTimers[4].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(4);
+                    break;
+                default:
+                    _ = StartLogAsync(4, true);
+                    break;
+            }
+        }
+
+        private void b_startLog6_Click(object sender, RoutedEventArgs e)
+        {
+            switch (logTimers[5] != null && logTimers[5].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(5);
+                    break;
+                default:
+                    _ = StartLogAsync(5, true);
+                    break;
+            }
+        }
+
+        private void b_startLog7_Click(object sender, RoutedEventArgs e)
+        {
+            switch (logTimers[6] != null && logTimers[6].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(6);
+                    break;
+                default:
+                    _ = StartLogAsync(6, true);
+                    break;
+            }
+        }
+
+        // Start Log MODULE 8
+        private void b_startLog8_Click(object sender, RoutedEventArgs e)
+        {
+            switch (logTimers[7] != null && logTimers[7].Enabled)
+            {
+                case false:
+                    _ = StartLogAsync(7);
+                    break;
+                default:
+                    _ = StartLogAsync(7, true);
+                    break;
+            }
         }
 
 

@@ -15,12 +15,6 @@ namespace QSFP_DD
     {
         #region Member variables
 
-        // connection to the board
-        ConnectionManager connection;
-
-        //define brush
-        SolidColorBrush myBrushcircle, myBrushcarre, myBrushlosange;
-
         //state of each power spot (true when powered on)
 
         #region Member variables

@@ -1183,21 +1183,6 @@ namespace QSFP_DD
         #endregion
         #region Events - Combo Box Duration Configuration / Button Logging and View TAB 
         #region m1
-        // Start Log MODULE 1
-        private void b_startLog1_Click(object sender, RoutedEventArgs e)
-        {
-            // The button toggles. When the module's log is already active, StartLogAsync is called
-            // with true instead.
-            switch (AppGV.LogActive[0])
-            {
-                case false:                    
-                    _ = StartLogAsync(0);
-                    break;
-                default:
-                    _ = StartLogAsync(0, true);
-                    break;
-            }
-        }
         // Show Log MODULE 1
         private void b_showLog1_Click(object sender, RoutedEventArgs e)
         {
@@ -1207,18 +1192,6 @@ namespace QSFP_DD
         }
         #endregion
         #region m2
-        private void b_startLog2_Click(object sender, RoutedEventArgs e)
-        {
-            switch (AppGV.LogActive[1])
-            {
-                case false:
-                    _ = StartLogAsync(1);
-                    break;
-                default:
-                    _ = StartLogAsync(1, true);
-                    break;
-            }
-        }
 
         private void b_showLog2_Click(object sender, RoutedEventArgs e)
         {
@@ -1227,18 +1200,6 @@ namespace QSFP_DD
         }
         #endregion
         #region m3
-        private void b_startLog3_Click(object sender, RoutedEventArgs e)
-        {
-            switch (AppGV.LogActive[2])
-            {
-                case false:
-                    _ = StartLogAsync(2);
-                    break;
-                default:
-                    _ = StartLogAsync(2, true);
-                    break;
-            }
-        }
 
         private void b_showLog3_Click(object sender, RoutedEventArgs e)
         {
@@ -1247,19 +1208,6 @@ namespace QSFP_DD
         }
         #endregion
         #region m4
-        private void b_startLog4_Click(object sender, RoutedEventArgs e)
-        {
-
-            switch (AppGV.LogActive[3])
-            {
-                case false:
-                    _ = StartLogAsync(3);
-                    break;
-                default:
-                    _ = StartLogAsync(3, true);
-                    break;
-            }
-        }
 
         private void b_showLog4_Click(object sender, RoutedEventArgs e)
         {
@@ -1269,18 +1217,6 @@ namespace QSFP_DD
         #endregion
         #region m5
 
-        private void b_startLog5_Click(object sender, RoutedEventArgs e)
-        {
-            switch (AppGV.LogActive[4])
-            {
-                case false:
-                    _ = StartLogAsync(4);
-                    break;
-                default:
-                    _ = StartLogAsync(4, true);
-                    break;
-            }
-        }
 
         private void b_showLog5_Click(object sender, RoutedEventArgs e)
         {
@@ -1289,18 +1225,6 @@ namespace QSFP_DD
         }
         #endregion
         #region m6
-        private void b_startLog6_Click(object sender, RoutedEventArgs e)
-        {
-            switch (AppGV.LogActive[5])
-            {
-                case false:
-                    _ = StartLogAsync(5);
-                    break;
-                default:
-                    _ = StartLogAsync(5, true);
-                    break;
-            }
-        }
 
         private void b_showLog6_Click(object sender, RoutedEventArgs e)
         {
@@ -1309,18 +1233,6 @@ namespace QSFP_DD
         }
         #endregion
         #region m7
-        private void b_startLog7_Click(object sender, RoutedEventArgs e)
-        {
-            switch (AppGV.LogActive[6])
-            {
-                case false:
-                    _ = StartLogAsync(6);
-                    break;
-                default:
-                    _ = StartLogAsync(6, true);
-                    break;
-            }
-        }
 
         private void b_showLog7_Click(object sender, RoutedEventArgs e)
         {
@@ -1329,19 +1241,6 @@ namespace QSFP_DD
         }
         #endregion
         #region m8
-        // Start Log MODULE 8
-        private void b_startLog8_Click(object sender, RoutedEventArgs e)
-        {
-            switch (AppGV.LogActive[7])
-            {
-                case false:
-                    _ = StartLogAsync(7);
-                    break;
-                default:
-                    _ = StartLogAsync(7, true);
-                    break;
-            }
-        }
         // Show Log MODULE 8
         private void b_showLog8_Click(object sender, RoutedEventArgs e)
         {
@@ -1490,15 +1389,6 @@ namespace QSFP_DD
 
         #region SingleByteFuncions
 
-        private void b_ReadSingleByte_Click(object sender, RoutedEventArgs e)
-        {
-            ASYNC_ReadSingleByte(tb_ByteAddressDecimal, tb_SingleByteMEmoryContentbinary);
-        }
-
-        private void b_WriteSingleByte_Click(object sender, RoutedEventArgs e)
-        {
-            ASYNC_WriteSingleByte(tb_ByteAddressDecimal, tb_SingleByteHexadecimal);
-        }
 
 
         #endregion SingleByteFuncions

@@ -5,12 +5,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.ComponentModel;
-using QSFP_DD.Tool;
 using Microsoft.Win32;
 using System.Windows.Media;
 using QSFP_DD.User_Controls;
 using ZedGraph;
-using QSFP_DD.GID_Analyzer;
 using System.Data;
 using System.Globalization;
 using System.Windows.Input;
@@ -63,13 +61,7 @@ namespace QSFP_DD
         private bool isConnected;
         private System.Windows.Forms.Timer[] logTimers = new System.Windows.Forms.Timer[9];
         private int[] secElapsed = new int[9];
-        private bool clik26 = false; private bool clik28 = false; private bool clik25 = false; private bool clik17 = false; private bool clik27 = false; private bool clik21 = false; private bool clik20 = false;
-        private bool clik22 = false; private bool clik24 = false; private bool clik12 = false; private bool clik8 = false; private bool clik9 = false; private bool clik7 = false; private bool clik6 = false;
-        private bool clik18 = false; private bool clik19 = false; private bool clik15 = false; private bool clik11 = false; private bool clik16 = false; private bool clik23 = false; private bool clik13 = false;
-        private bool clik14 = false; private bool clik10 = false;
         private int x; private int j; private DateTime logStartTime1; private DateTime logStartTime2; private DateTime logStartTime3; private DateTime logStartTime4; private DateTime logStartTime5; private DateTime logStartTime6; private DateTime logStartTime7; private DateTime logStartTime8; private DateTime dtALL;
-        //Top Bottom
-        private double topPower1; private double topPower2; private double topPower3; private double topPower4; private double bottomPower1; private double bottomPower2; private double bottomPower3; private double bottomPower4;
         private double[] mpd = new double[8];
         private int tempDiff = 20; private int period = 5; private bool isConfigAllModules; private List<Queue<Double>> pulseQueues;
         private List<List<double>> timeValues;
@@ -98,6 +90,8 @@ namespace QSFP_DD
                 requestSleep = true;
                 Monitor();
             });
+            // A background thread, so it does not keep the process alive once the window closes.
+            MonitorThread.IsBackground = true;
             MonitorThread.Start();
 
             myBrushcircle = new System.Windows.Media.SolidColorBrush(grayCircle);
@@ -227,6 +221,15 @@ namespace QSFP_DD
         private void SetLabel(object[] objects)
         {
             ((System.Windows.Controls.Label)objects[0]).Content = (String)objects[1];
+        }
+
+        /// <summary>
+        /// Called from the monitor thread and the logging timers; the label is set on the window's
+        /// dispatcher through UpdateLabel.
+        /// </summary>
+        private void SetLabel(System.Windows.Controls.Label label, string text)
+        {
+            Dispatcher.Invoke(UpdateLabel, (object)new object[] { label, text });
         }
         private void image3_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {

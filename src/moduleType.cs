@@ -9,6 +9,10 @@ namespace QSFP_DD
 		ML4062_TL2,
 		ML4062_TL2a,
 		ML4062_LB2a,
-		ML4062_LB2a_40
+		ML4062_LB2a_40,
+		// Names the monitor and the logging timers read for the three CMIS types.
+		N400G_4x400 = ML4062_TL2a,
+		N100G_4x200 = ML4062_LB2a,
+		N100G_2x400 = ML4062_LB2a_40
 	}
 }
