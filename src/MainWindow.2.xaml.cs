@@ -556,8 +556,7 @@ namespace QSFP_DD
         /// </summary>
         public float TemperatureMeasurement(byte module, byte offset)
         {
-            byte[] data = connection.I2CRead(module, offset);
-            return (short)((data[0] << 8) | data[1]) / 256f;
+            return (short)connection.ReadXBuffer(module, offset) / 256f;
         }
 
         /// <summary>
@@ -580,8 +579,8 @@ namespace QSFP_DD
 
         /// <summary>
         /// The module's own current report, read from the page the monitor has just selected (page
-        /// 3): the 16-bit value at offset 156, after the temperatures at 150-154, in mA. Kept in
-        /// mod_currData[module], in A.
+        /// 3): the 16-bit value at offset 156, after the temperatures at 150-154, taken as mA (no
+        /// file gives the unit). Kept in mod_currData[module], in A.
         /// </summary>
         public float modCurrentMeasurement(byte module)
         {
