@@ -7,9 +7,12 @@ namespace QSFP_DD
     /// </summary>
     public class ConnectionManager
     {
+        /// <summary>
+        /// Bit masks: callers set and clear bits with the value itself.
+        /// </summary>
         public enum BITS
         {
-            BIT0, BIT1, BIT2, BIT3, BIT4, BIT5, BIT6, BIT7
+            BIT0 = 0x01, BIT1 = 0x02, BIT2 = 0x04, BIT3 = 0x08, BIT4 = 0x10, BIT5 = 0x20, BIT6 = 0x40, BIT7 = 0x80
         }
 
         /// <summary>
@@ -38,7 +41,9 @@ namespace QSFP_DD
 
         public void Disconnect()
         {
-            wrapper.CloseUSBPort(Instance);
+            // Closing a closed port fails, and the wrapper then marks the board connected.
+            if (IsConnected())
+                wrapper.CloseUSBPort(Instance);
         }
 
         public bool IsConnected()
@@ -126,7 +131,7 @@ namespace QSFP_DD
 
         public int GetBit(int value, BITS bit)
         {
-            return (value >> (int)bit) & 1;
+            return (value & (int)bit) != 0 ? 1 : 0;
         }
     }
 }

@@ -569,11 +569,12 @@ namespace QSFP_DD
         }
 
         /// <summary>
-        /// Module supply voltage, bytes 16-17 in 100 uV units, in V, kept in voltData.
+        /// Module supply voltage in 100 uV units, in V, kept in voltData: bytes 26-27 on the TL2
+        /// (SFF-8636 map), bytes 16-17 on the CMIS types.
         /// </summary>
         public float SuplyVoltageMeasurements(byte module)
         {
-            voltData = connection.ReadXBuffer(module, 0x10) / 10000f;
+            voltData = connection.ReadXBuffer(module, (byte)(modType == moduleType.ML4062_TL2 ? 26 : 0x10)) / 10000f;
             return voltData;
         }
 
@@ -589,17 +590,23 @@ namespace QSFP_DD
         }
 
         /// <summary>
-        /// Asks the monitor loop to idle and returns once it does (threadIsSleep). While waiting,
-        /// the window's dispatcher keeps running, since the monitor thread may be waiting on it to
-        /// set a label.
+        /// Asks the monitor loop to idle and returns once it does (threadIsSleep) while the pause
+        /// is still requested. While waiting, the window's dispatcher keeps running, since the
+        /// monitor thread may be waiting on it to set a label.
         /// </summary>
         public void PauseMonitor()
         {
             threadIsSleep = false;
-            while (!threadIsSleep)
+            requestSleep = true;
+            while (!threadIsSleep || !requestSleep)
             {
-                // Set again on every turn: a handler run by the dispatcher below may resume.
-                requestSleep = true;
+                // A handler run by the dispatcher below may have resumed the monitor: request the
+                // pause again and wait for the monitor to idle again.
+                if (!requestSleep)
+                {
+                    threadIsSleep = false;
+                    requestSleep = true;
+                }
                 Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
                 Thread.Sleep(1);
             }
@@ -669,19 +676,13 @@ namespace QSFP_DD
                         }
                 }
                 
-                // The current and voltage lists grow by one entry per tick and stay the same
-                // length, because both are appended together. The loop below pairs them by index.
                 contCurrSens[i].Add(GetCurrent_sens((byte)i));
                 modVoltSens[i].Add(SuplyVoltageMeasurements((byte)i));
                 
-                // Every stored pair is passed through SMA again on each tick, so tick n adds n
-                // entries to pwrAverage. After three ticks it holds 1 + 2 + 3 = 6 entries.
-                for (int j = 0; j < contCurrSens[i].Count; j++)
-                {
-                    double contData = contCurrSens[i].ElementAt(j);
-                    double voltData = modVoltSens[i].ElementAt(j);
-                    pwrAverage[i].Add(SMA(pulseQueues.ElementAt(i), contData * voltData));
-                }
+                // The newest current x voltage pair feeds the moving average: one entry per tick.
+                pwrAverage[i].Add(SMA(pulseQueues.ElementAt(i), contCurrSens[i].Last() * modVoltSens[i].Last()));
+                // The module's own time list, so its graph can show this run.
+                timeValues[i].Add((double)secElapsed[8]);
             }
             ResumeMonitor();
             // The time point is added after the samples, once per tick.
@@ -763,14 +764,8 @@ namespace QSFP_DD
             contCurrSens[0].Add(GetCurrent_sens(0));
             modVoltSens[0].Add(SuplyVoltageMeasurements(0));
             
-                // As in the all-modules handler, all stored pairs are re-averaged on every tick,
-                // so pwrAverage[0] grows by the current sample count each time.
-                for (int j = 0; j < contCurrSens[0].Count; j++)
-                {
-                    double contData = contCurrSens[0].ElementAt(j);
-                    double voltData = modVoltSens[0].ElementAt(j);
-                    pwrAverage[0].Add(SMA(pulseQueues.ElementAt(0), contData * voltData));
-                }
+                // As in the all-modules handler, the newest pair feeds the moving average.
+                pwrAverage[0].Add(SMA(pulseQueues.ElementAt(0), contCurrSens[0].Last() * modVoltSens[0].Last()));
                 timeValues[0].Add((double)secElapsed[0]);
             // Same stop rule as the all-modules logger, using slot 0's duration and interval. On
             // stop, the start and show-log buttons for module 1 are re-enabled.
@@ -830,17 +825,10 @@ namespace QSFP_DD
                         break;
                     }
             }
-            // Current and voltage are appended together, so the index pairing in the loop below
-            // stays aligned.
             contCurrSens[1].Add(GetCurrent_sens(1));
             modVoltSens[1].Add(SuplyVoltageMeasurements(1));
             
-            for (int j = 0; j < contCurrSens[1].Count; j++)
-            {
-                double contData = contCurrSens[1].ElementAt(j);
-                double voltData = modVoltSens[1].ElementAt(j);
-                pwrAverage[1].Add(SMA(pulseQueues.ElementAt(1), contData * voltData));
-            }
+            pwrAverage[1].Add(SMA(pulseQueues.ElementAt(1), contCurrSens[1].Last() * modVoltSens[1].Last()));
             timeValues[1].Add((double)secElapsed[1]);
             // Stops once secElapsed[1] passes duration minus interval for slot 1, then re-enables
             // module 2's buttons.
@@ -900,17 +888,10 @@ namespace QSFP_DD
                         break;
                     }
             }
-            // Current and voltage are appended together, so the index pairing in the loop below
-            // stays aligned.
             contCurrSens[2].Add(GetCurrent_sens(2));
             modVoltSens[2].Add(SuplyVoltageMeasurements(2));
             
-            for (int j = 0; j < contCurrSens[2].Count; j++)
-            {
-                double contData = contCurrSens[2].ElementAt(j);
-                double voltData = modVoltSens[2].ElementAt(j);
-                pwrAverage[2].Add(SMA(pulseQueues.ElementAt(2), contData * voltData));
-            }
+            pwrAverage[2].Add(SMA(pulseQueues.ElementAt(2), contCurrSens[2].Last() * modVoltSens[2].Last()));
             timeValues[2].Add((double)secElapsed[2]);
             // Stops once secElapsed[2] passes duration minus interval for slot 2, then re-enables
             // module 3's buttons.
@@ -1065,10 +1046,7 @@ namespace QSFP_DD
             }
             contCurrSens[slot].Add(GetCurrent_sens(module));
             modVoltSens[slot].Add(SuplyVoltageMeasurements(module));
-            for (int j = 0; j < contCurrSens[slot].Count; j++)
-            {
-                pwrAverage[slot].Add(SMA(pulseQueues.ElementAt(slot), contCurrSens[slot][j] * modVoltSens[slot][j]));
-            }
+            pwrAverage[slot].Add(SMA(pulseQueues.ElementAt(slot), contCurrSens[slot].Last() * modVoltSens[slot].Last()));
             timeValues[slot].Add((double)secElapsed[slot]);
             if (secElapsed[slot] > duration[slot] - interval[slot])
             {
@@ -1089,7 +1067,8 @@ namespace QSFP_DD
             if (cancel)
             {
                 logTimers[slot].Enabled = false;
-                showButtons[slot].IsEnabled = true;
+                // Only a log that holds samples can be shown.
+                showButtons[slot].IsEnabled = tempValuesLog1[slot].Count > 0;
                 return System.Threading.Tasks.Task.CompletedTask;
             }
             int intervalValue, durationValue;

@@ -90,6 +90,7 @@ namespace QSFP_DD
                     modVoltSens[i].Clear();
                     pwrAverage[i].Clear();
                     contCurrSens[i].Clear();
+                    timeValues[i].Clear();
                 }
 
                 // Index 8 in timeValues, interval, duration, secElapsed and logTimers is the

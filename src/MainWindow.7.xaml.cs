@@ -293,10 +293,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-                // This runs on every key press, not only on Enter. It is skipped when the value is
-                // out of range or an exception occurs.
-                btn_refresh_Click(null, null);
             }
             catch (Exception)
             {
@@ -480,9 +478,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-                // Runs for any key unless the handler returned early or threw.
-                btn_refresh_Click(null, null);
             }
             catch (Exception)
             {
@@ -599,9 +596,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-                // Refresh runs on every key that reaches this point, Enter or not.
-                btn_refresh_Click(null, null);
             }
             catch (Exception)
             {
@@ -713,10 +709,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-
-                // Skipped after an early return or an exception.
-                btn_refresh_Click(null, null);
             }
             catch (Exception) { }
         }
@@ -777,10 +771,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-
-                // Runs for any key unless the handler returned early or threw.
-                btn_refresh_Click(null, null);
             }
             catch (Exception) { }
         }
@@ -810,8 +802,8 @@ namespace QSFP_DD
                     dicDEC.Add(0, 0);
                     dicDEC.Add(1.21, 1);
                     dicDEC.Add(1.61, 4);
-                    dicDEC.Add(2.42, 5);
-                    dicDEC.Add(2.82, 3);
+                    dicDEC.Add(2.42, 3);
+                    dicDEC.Add(2.82, 5);
                     dicDEC.Add(4.03, 7);
 
                     // valeur de référence
@@ -893,10 +885,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-
-                // Skipped after an early return or an exception.
-                btn_refresh_Click(null, null);
             }
             catch (Exception) { }
         }
@@ -979,9 +969,8 @@ namespace QSFP_DD
                             break;
                             #endregion
                     }
+                    btn_refresh_Click(null, null);
                 }
-                // Runs on every key unless the handler returned early or threw.
-                btn_refresh_Click(null, null);
             }
             catch (Exception) { }
         }

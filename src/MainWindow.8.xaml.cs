@@ -408,6 +408,10 @@ namespace QSFP_DD
                     txt_b4.Text = bottomPower4.ToString();
                 else
                     txt_b4.Text = 0.ToString();
+                // A text that does not change raises no TextChanged, so the totals are brought up
+                // to date here as well.
+                txt_top_TextChanged(null, null);
+                txt_botttom_TextChanged(null, null);
                 ResumeMonitor();
             }
             catch (Exception )

@@ -253,11 +253,9 @@ namespace QSFP_DD
                 PauseMonitor();
                 int addressToBeChanged = 0;
                 addressToBeChanged = e.RowIndex;
-                // Only the first row of each 128-row block after the lower page selects a page, by
-                // writing to byte 127. Row 256 writes page 256 / 128 - 1 = 1 before its own byte.
-                // Edits to rows 257..383 write no page select, so they reach whatever page was
-                // selected last.
-                if (addressToBeChanged % 128 == 0 && addressToBeChanged != 0)
+                // Every row after the lower page selects its page first, by writing to byte 127.
+                // Rows 256..383 write page 256 / 128 - 1 = 1 before their own byte.
+                if (addressToBeChanged >= 128)
                 {
                     I2CWrite(127, addressToBeChanged / 128 - 1);
                 }

@@ -10,7 +10,7 @@
  * Each of the eight module slots of a board holds a 128-byte lower memory and 256 upper pages
  * of 128 bytes; writing byte 127 selects the page seen at 128-255. A write without stop only
  * sets the read pointer. SetPower (1 = 3.3 V, 2 = 3.5 V) sets the slot VCC and the modules'
- * supply bytes 16-17 (100 uV units, high byte first).
+ * supply bytes 16-17 and 26-27 (100 uV units, high byte first).
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -59,8 +59,9 @@ static void set_rate(Board *board, uint8_t rate)
     unsigned supply = rate == 2 ? 35000 : 33000;
     board->rate = rate;
     for (int i = 0; i < SLOTS; i++) {
-        board->slots[i].lower[16] = (uint8_t)(supply >> 8);
-        board->slots[i].lower[17] = (uint8_t)supply;
+        /* 16-17 on the CMIS map, 26-27 on the SFF-8636 map. */
+        board->slots[i].lower[16] = board->slots[i].lower[26] = (uint8_t)(supply >> 8);
+        board->slots[i].lower[17] = board->slots[i].lower[27] = (uint8_t)supply;
     }
 }
 

@@ -54,6 +54,17 @@ namespace QSFP_DD.Tests
         }
 
         [Fact]
+        public void SecondDisconnectLeavesTheBoardReconnectable()
+        {
+            ConnectionManager connection = Connected(2);
+            connection.Disconnect();
+            connection.Disconnect();
+            Assert.False(connection.IsConnected());
+            Assert.True(connection.Connect());
+            connection.Disconnect();
+        }
+
+        [Fact]
         public void BoardOutsideTheListDoesNotConnect()
         {
             ConnectionManager connection = new ConnectionManager { Instance = 3 };
@@ -110,6 +121,13 @@ namespace QSFP_DD.Tests
         [Fact]
         public void BitHelpers()
         {
+            // The 40 W control sets and clears spots with the enum values themselves.
+            byte spots = 0;
+            spots |= (byte)ConnectionManager.BITS.BIT0;
+            spots |= (byte)ConnectionManager.BITS.BIT3;
+            Assert.Equal(0x09, spots);
+            Assert.Equal(0x08, (byte)(spots & ~(byte)ConnectionManager.BITS.BIT0));
+
             ConnectionManager connection = new ConnectionManager();
             Assert.True(connection.IsBitSet(0x10, ConnectionManager.BITS.BIT4));
             Assert.False(connection.IsBitSet(0xEF, ConnectionManager.BITS.BIT4));
