@@ -742,13 +742,11 @@ namespace QSFP_DD
                 case moduleType.N100G_4x200:
                 case moduleType.N100G_2x400:
                     {
-                        // For this module, offset 14 goes to the first log and is read before the
-                        // page-select write. The paged offsets 150, 152 and 154 fill logs 2 to 4.
-                        tempValuesLog1[0].Add(TemperatureMeasurement(0, 14));
                         connection.I2CWrite(127, 3);
-                        tempValuesLog2[0].Add(TemperatureMeasurement(0, 150));
-                        tempValuesLog3[0].Add(TemperatureMeasurement(0, 152));
-                        tempValuesLog4[0].Add(TemperatureMeasurement(0, 154));
+                        tempValuesLog1[0].Add(TemperatureMeasurement(0, 150));
+                        tempValuesLog2[0].Add(TemperatureMeasurement(0, 152));
+                        tempValuesLog3[0].Add(TemperatureMeasurement(0, 154));
+                        tempValuesLog4[0].Add(TemperatureMeasurement(0, 14));
                         break;
                     }
                 case default(moduleType):
@@ -796,7 +794,7 @@ namespace QSFP_DD
         }
 
         /// <summary>
-        /// Per-tick sampling for module 2. Here the page select comes first and offset 14 fills the
+        /// Per-tick sampling for module 2. The page select comes first and offset 14 fills the
         /// fourth log.
         /// </summary>
         private void timer_Elapsed2(object sender, EventArgs e)
@@ -859,8 +857,8 @@ namespace QSFP_DD
         }
 
         /// <summary>
-        /// Per-tick sampling for module 3. As with module 1, offset 14 is read before the page
-        /// select and goes to the first log.
+        /// Per-tick sampling for module 3. As with module 2, the page select comes first and
+        /// offset 14 fills the fourth log.
         /// </summary>
         private void timer_Elapsed3(object sender, EventArgs e)
         {
@@ -872,11 +870,11 @@ namespace QSFP_DD
                 case moduleType.N100G_4x200:
                 case moduleType.N100G_2x400:
                     {
-                        tempValuesLog1[2].Add(TemperatureMeasurement(2, 14));
                         connection.I2CWrite(127, 3);
-                        tempValuesLog2[2].Add(TemperatureMeasurement(2, 150));
-                        tempValuesLog3[2].Add(TemperatureMeasurement(2, 152));
-                        tempValuesLog4[2].Add(TemperatureMeasurement(2, 154));
+                        tempValuesLog1[2].Add(TemperatureMeasurement(2, 150));
+                        tempValuesLog2[2].Add(TemperatureMeasurement(2, 152));
+                        tempValuesLog3[2].Add(TemperatureMeasurement(2, 154));
+                        tempValuesLog4[2].Add(TemperatureMeasurement(2, 14));
                         break;
                     }
                 case default(moduleType):

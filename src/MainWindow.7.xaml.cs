@@ -726,7 +726,7 @@ namespace QSFP_DD
                 {
                     // Non-numeric text throws here and the catch swallows it.
                     double NAVE = Convert.ToDouble(txt_b3.Text);
-                    if (NAVE < 0 || NAVE > 4.43)
+                    if (NAVE < 0 || NAVE > 1.61)
                     {
                         MessageBox.Show("Please enter a value between 0 and 1.61", "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         return;
