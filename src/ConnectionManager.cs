@@ -73,7 +73,10 @@ namespace QSFP_DD
         public byte[] I2CRead(byte module, byte register)
         {
             byte[] buffer = new byte[32];
-            wrapper.I2C_Read(Instance, module, ModuleAddress, register, ref buffer);
+            // A module that does not answer reads 0xFF, as the idle bus does.
+            if (wrapper.I2C_Read(Instance, module, ModuleAddress, register, ref buffer) != MPResult.MPUSB_SUCCES)
+                for (int i = 0; i < buffer.Length; i++)
+                    buffer[i] = 0xFF;
             return buffer;
         }
 

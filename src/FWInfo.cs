@@ -8,7 +8,7 @@ namespace QSFP_DD
         public int FWDeviceID;
         public int FWRev;
         /// <summary>
-        /// Built by appending characters, so it should start null or empty before each Ping.
+        /// Built anew by each successful Ping, one character per reply byte.
         /// </summary>
         public string DateAndTime;
     }

@@ -174,8 +174,9 @@ namespace QSFP_DD
             // Sends only the register address with a start and no stop, so the read below
             // continues the same transaction from that register.
             result = apiI2C_Write(classInstance, QsfpSel, SlaveAddress, dtBuff, 1, 1, 0);
-            // The write result is overwritten, so only the read result reaches the caller.
-            result = apiI2C_Read(classInstance, QsfpSel, SlaveAddress, (byte) ReadBuff.Length, ReadBuff, 1, 1);
+            // A failed address write reaches the caller; the read runs only after it succeeded.
+            if (result == MPResult.MPUSB_SUCCES)
+                result = apiI2C_Read(classInstance, QsfpSel, SlaveAddress, (byte) ReadBuff.Length, ReadBuff, 1, 1);
             // The 5 ms pause comes after the transfer, so back-to-back calls are spaced at least
             // that far apart.
             Thread.Sleep(5);
@@ -223,8 +224,8 @@ namespace QSFP_DD
                 {
                     PingInfo.FWDeviceID = inBuff[0];
                     PingInfo.FWRev = inBuff[1];
-                    // Appends 19 characters, one per byte, to whatever DateAndTime already holds,
-                    // so reusing a struct concatenates the old text.
+                    // 19 characters, one per byte, replace whatever DateAndTime held before.
+                    PingInfo.DateAndTime = "";
                     for (int i = 2; i < 0x15; i++)
                     {
                         PingInfo.DateAndTime = PingInfo.DateAndTime + ((char) inBuff[i]);
