@@ -171,13 +171,13 @@ namespace QSFP_DD.User_Controls
                 lbl_topTotal.Content = totalPower_top.ToString("0.00") + " W";
                 lbl_bottomTotal.Content = totalPower_bottom.ToString("0.00") + " W";
 
-                // monitorControl(false) is raised only on success. If any I2C call or index
-                // throws, the empty catch swallows it and the matching monitorControl(true) is
-                // never balanced.
                 monitorControl?.Invoke(false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A failed refresh still balances monitorControl(true) and tells the user.
+                monitorControl?.Invoke(false);
+                MessageBox.Show(ex.Message, "QSFP-DD-CNT Gen2", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -325,8 +325,8 @@ namespace QSFP_DD.User_Controls
 
             try
             {
-                // If the sender is not a Shape, s is null. The resulting exception is swallowed,
-                // and the labels are still refreshed below.
+                // If the sender is not a Shape, s is null. The resulting exception is shown, and
+                // the labels are still refreshed below.
                 Shape s = sender as Shape;
                 if (s.Name == "spot1")
                 {
@@ -638,8 +638,9 @@ namespace QSFP_DD.User_Controls
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "QSFP-DD-CNT Gen2", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             #endregion

@@ -135,9 +135,12 @@ namespace QSFP_DD.User_Controls
                 if (monitorControl != null)
                     monitorControl(false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                // The host resumes its traffic and the user is told the read did not complete.
+                if (monitorControl != null)
+                    monitorControl(false);
+                MessageBox.Show(ex.Message, "QSFP-DD-CNT Gen2", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -523,8 +526,9 @@ namespace QSFP_DD.User_Controls
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "QSFP-DD-CNT Gen2", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             // Labels are refreshed even when the switch threw, showing whatever the running totals
             // hold.
