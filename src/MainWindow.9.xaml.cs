@@ -250,9 +250,8 @@ namespace QSFP_DD
         /// <param name="e">Event arguments.</param>
         private void R_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            // The flag is raised on mouse enter rather than on button press, so hovering over a
-            // pad for two seconds is enough to start the repeater. MouseLeave is the only place in
-            // this file that clears it.
+            // The flag is raised on mouse enter; the repeater starts only if the left button is
+            // also held two seconds later. MouseLeave and the button release clear it.
             AppGV.isMouseDown = true;
             System.Windows.Shapes.Rectangle r = (System.Windows.Shapes.Rectangle)sender;
 
@@ -311,39 +310,39 @@ namespace QSFP_DD
                     _ = FlashArrowAsync(true, false, Array.IndexOf(AppGV.lightPathPDCords_Bottom, 5));
                     break;
                 case "Pad22Shape":
-                    // Pads 22 to 28 pass fixed arrow indices 9 to 15 here. The button-up handler
-                    // uses 8 to 14 for the same pads.
-                    _ = FlashArrowAsync(true, false, 9);
+                    // Pads 22 to 28 pass fixed arrow indices 8 to 14, as the button-up handler
+                    // does for the same pads.
+                    _ = FlashArrowAsync(true, false, 8);
                     break;
                 case "Pad23Shape":
-                    _ = FlashArrowAsync(true, false, 10);
+                    _ = FlashArrowAsync(true, false, 9);
                     break;
                 case "Pad24Shape":
-                    _ = FlashArrowAsync(true, false, 11);
+                    _ = FlashArrowAsync(true, false, 10);
                     break;
                 case "Pad25Shape":
-                    _ = FlashArrowAsync(true, false, 12);
+                    _ = FlashArrowAsync(true, false, 11);
                     break;
                 case "Pad26Shape":
-                    _ = FlashArrowAsync(true, false, 13);
+                    _ = FlashArrowAsync(true, false, 12);
                     break;
                 case "Pad27Shape":
-                    _ = FlashArrowAsync(true, false, 14);
+                    _ = FlashArrowAsync(true, false, 13);
                     break;
                 case "Pad28Shape":
-                    _ = FlashArrowAsync(true, false, 15);
+                    _ = FlashArrowAsync(true, false, 14);
                     break;
                 default:
                     break;
             }
 
             // One Delay is created on every mouse enter. If, after 2000 ms, the flag is still set
-            // (no MouseLeave in between), the auto repeater is started once.
+            // (no MouseLeave in between) and the left button is held, the auto repeater starts.
             Delay d = new Delay();
             d._delay = 2000; // wait 2 seconds and then repeat button click
             d.Trigger += delegate
             {
-                if (AppGV.isMouseDown)
+                if (AppGV.isMouseDown && e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
                     r_auto_repeator();
             };
             d.Start();
@@ -369,9 +368,11 @@ namespace QSFP_DD
                     // example, 1000 ms over 8 points gives a 125 ms step.
                     d._delay = 1000 / AppGV.values.Count; // wait 1000 mSeconds / number of points and then repeat button click
                     d.Trigger += delegate {
-                        // This is the DAC range. It starts at 1024, the end of the buffer is 2044,
-                        // and the step is 1.
-                        r_repeater(100,1, 1024, 2044, 1);
+                        // This is the DAC range: each step starts from the current DAC offset, the
+                        // end of the buffer is 2044 and the step is 1. The next step is scheduled
+                        // while the pad is held.
+                        r_repeater(100,1, AppGV.DACoffset, 2044, 1);
+                        r_auto_repeator();
                     };
                     d.Start();
                     break;
@@ -436,13 +437,13 @@ namespace QSFP_DD
             switch (AppGV.BitShiftDirection)
             {
                 case 0:
-                    // Going up, the offset wraps to 0 once it reaches end plus step. With the DAC
-                    // arguments, 2045 becomes 0. Otherwise byteOffset becomes the offset minus one
-                    // step, so 1024 gives 1023.
+                    // Going up, the offset grows by one step and wraps to 0 once it reaches end
+                    // plus step. With the DAC arguments, 1024 gives 1025 and 2044 gives 0.
+                    _adcOffset += _tlLevel;
                     if (_adcOffset == (_endofBuffer + _tlLevel))
                         _adcOffset = 0;
 
-                    AppGV.byteOffset = _adcOffset - _tlLevel;
+                    AppGV.byteOffset = _adcOffset;
                     break;
                 case 1:
                     // Going down, an offset of 0 wraps to end plus step before subtracting, so 0
@@ -473,8 +474,7 @@ namespace QSFP_DD
                     AppGV.prevPressed = System2USB3.DacSetCurrent(AppGV.prevPressed, 100);
                     break;
                 case 2:     // CONFIG
-                    // On the config tab, the byteOffset computed above replaces the offset. In the
-                    // up direction that is one step below it.
+                    // On the config tab, the byteOffset computed above replaces the offset.
                     _adcOffset = AppGV.byteOffset;
                     LoadBank("BankSelect", 1, 0, 1, _tlType, _tlLevel, _adcOffset, _adcOffset, _pause);
                     break;
@@ -496,8 +496,8 @@ namespace QSFP_DD
         /// <param name="e">Event arguments.</param>
         private void R_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            // Clearing this flag is what stops both the two-second start and every pending
-            // repeater step.
+            // Clearing this flag (here or on the button release) is what stops both the two-second
+            // start and every pending repeater step.
             AppGV.isMouseDown = false;            
         }
 
@@ -513,6 +513,8 @@ namespace QSFP_DD
         {
             int adcOffset;
             System.Windows.Shapes.Rectangle r = (System.Windows.Shapes.Rectangle)sender;
+            // The button is no longer held, so a running repeater stops.
+            AppGV.isMouseDown = false;
 
             // Releasing the button applies one step at once. The pad's stored value from
             // AppGV.values becomes both byteOffset and DACoffset, and is then sent to the DAC.
@@ -1130,7 +1132,7 @@ namespace QSFP_DD
                         AppGV.logFiles[index, 2][i, 4, 7] = System2USB3.pageBufferReturn[97];
                         AppGV.logFiles[index, 2][i, 4, 8] = System2USB3.pageBufferReturn[98];
 
-                        logMath(i, index, 3, 0);
+                        logMath(i, index, 3, 2);
                         module_or_module_counter = (int)AppGV.logFiles[index, 2][i, 3, 1];
                         // Byte 98 is turned into a counter slot at one slot per 10 seconds, with a
                         // minimum of 1. For example, 25 gives slot 3.
@@ -1150,10 +1152,10 @@ namespace QSFP_DD
                             }
                             else
                             {
-                                lbl_vs[8].Content = "";
-                                AppGV.LogActive[index + 3] = false;
+                                lbl_vs[index].Content = "";
+                                AppGV.LogActive[index] = false;
                                 timeStamp();
-                                saveLogDataToFile(AppGV.logDataFile[index + 3, 2], AppGV.logFiles[index + 7, 2], 2, 1, i, 0);
+                                saveLogDataToFile(AppGV.logDataFile[index, 2], AppGV.logFiles[index, 2], 2, 1, i, 0);
                             }
                             break;
                         }
@@ -1282,8 +1284,11 @@ namespace QSFP_DD
         private void txt_t1_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            // The box must hold an integer, or this throws before byteSetValue sees the key.
-            int val = Convert.ToInt32(txt_t1.Text);
+            // A box that does not hold an integer (empty, or a character typed) leaves the key to
+            // the box itself.
+            int val;
+            if (!int.TryParse(txt_t1.Text, out val))
+                return;
             int byteloc = 142;
             int _moduleSelect = AppGV.LPMode_1;
             // The top row writes bytes 142 to 145 on page 16, and the bottom row writes the same
@@ -1297,7 +1302,9 @@ namespace QSFP_DD
         private void txt_t2_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_t2.Text);
+            int val;
+            if (!int.TryParse(txt_t2.Text, out val))
+                return;
             int byteloc = 143;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 16;
@@ -1308,7 +1315,9 @@ namespace QSFP_DD
         private void txt_t3_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_t3.Text);
+            int val;
+            if (!int.TryParse(txt_t3.Text, out val))
+                return;
             int byteloc = 144;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 16;
@@ -1319,7 +1328,9 @@ namespace QSFP_DD
         private void txt_t4_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_t4.Text);
+            int val;
+            if (!int.TryParse(txt_t4.Text, out val))
+                return;
             int byteloc = 145;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 16;
@@ -1331,7 +1342,9 @@ namespace QSFP_DD
         private void txt_b1_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_b1.Text);
+            int val;
+            if (!int.TryParse(txt_b1.Text, out val))
+                return;
             int byteloc = 142;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 17;
@@ -1342,7 +1355,9 @@ namespace QSFP_DD
         private void txt_b2_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_b2.Text);
+            int val;
+            if (!int.TryParse(txt_b2.Text, out val))
+                return;
             int byteloc = 143;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 17;
@@ -1353,7 +1368,9 @@ namespace QSFP_DD
         private void txt_b3_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_b3.Text);
+            int val;
+            if (!int.TryParse(txt_b3.Text, out val))
+                return;
             int byteloc = 144;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 17;
@@ -1364,7 +1381,9 @@ namespace QSFP_DD
         private void txt_b4_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             System2USB3 sys = new System2USB3();
-            int val = Convert.ToInt32(txt_b4.Text);
+            int val;
+            if (!int.TryParse(txt_b4.Text, out val))
+                return;
             int byteloc = 145;
             int _moduleSelect = AppGV.LPMode_1;
             int _pageNum = 17;
@@ -1397,7 +1416,7 @@ namespace QSFP_DD
 
 
 
-        private void b_ReadMultiByte_Click(object sender, RoutedEventArgs e)
+        private async void b_ReadMultiByte_Click(object sender, RoutedEventArgs e)
         {
             // The send address is 64, the receive address is 128, and the total length is 192.
             const int byteMidSend = 64;
@@ -1419,7 +1438,7 @@ namespace QSFP_DD
             ASYNC_ReadMultipleByte(Data, byteRecvWithMid);
 
             // multibytes take a while
-            System.Threading.Tasks.Task.Delay(150);
+            await System.Threading.Tasks.Task.Delay(150);
 
             // The grid is redrawn from whatever dgv_MemoryMap holds at this point.
             display();
@@ -1455,10 +1474,10 @@ namespace QSFP_DD
         {
             string pathfile;
 
-            dataGridView1.DataSource = null;
-            // mystring reads from the grid before the copies below. rx_buff must hold at least 960
-            // bytes for the second copy.
+            // mystring reads from the grid before it is cleared and before the copies below.
+            // rx_buff must hold at least 960 bytes for the second copy.
             pathfile = mystring(dataGridView1, 0, 16, 8, 68);
+            dataGridView1.DataSource = null;
             Array.ConstrainedCopy(rx_buff, 0, data_PageFileName_1, 0, 640);
             // The two 640-byte windows overlap. The name copy covers 0 to 639 and the MSA copy
             // covers 320 to 959.
