@@ -16,8 +16,8 @@ namespace QSFP_DD
     {
         /// <summary>
         /// Writes the 640-entry register table held in msaTable to the selected module, one byte at
-        /// a time. Column 1 of each row is the value as a hex string, so rows must already hold
-        /// valid hex or byte.Parse throws partway through the write.
+        /// a time. Column 1 of each row is the value as a hex string; every row is checked first,
+        /// so a row that is not one hex byte stops the write before anything is written.
         /// </summary>
         private void b_WriteMSAtoHW_Click(object sender, RoutedEventArgs e)
         {
@@ -27,24 +27,41 @@ namespace QSFP_DD
                 MessageBox.Show("Please connect to the device.", "Error connecting", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
-            PauseMonitor();
-
-            // The 640 entries are laid out as a 128-byte lower block followed by four 128-byte
-            // upper pages.
+            byte value;
             for (int i = 0; i < 640; i++)
             {
-                // At each 128-entry boundary after the first, register 127 is written with the
-                // page number before that page's bytes. Entry 128 selects page 0, entry 256 page
-                // 1, up to entry 512 selecting page 3.
-                if (i % 128 == 0 && i != 0)
+                if (!byte.TryParse(msaTable.Rows[i][1].ToString(), System.Globalization.NumberStyles.HexNumber, null, out value))
                 {
-                    I2CWrite(127, (byte)(i / 128 - 1));
+                    MessageBox.Show(msaTable.Rows[i][0] + ": Please Enter the Memory Content in the Correct Format", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
-                // The first 128 entries go to addresses 0-127 directly; every later entry is
-                // mapped into the upper half. For example, entry 300 goes to address 300 % 128 +
-                // 128 = 172 on page 1.
-                I2CWrite((byte)(i < 128 ? i : i % 128 + 128), byte.Parse(msaTable.Rows[i][1].ToString(), System.Globalization.NumberStyles.HexNumber));
+            }
+            PauseMonitor();
 
+            try
+            {
+                // The 640 entries are laid out as a 128-byte lower block followed by four 128-byte
+                // upper pages.
+                for (int i = 0; i < 640; i++)
+                {
+                    // At each 128-entry boundary after the first, register 127 is written with the
+                    // page number before that page's bytes. Entry 128 selects page 0, entry 256 page
+                    // 1, up to entry 512 selecting page 3.
+                    if (i % 128 == 0 && i != 0)
+                    {
+                        I2CWrite(127, (byte)(i / 128 - 1));
+                    }
+                    // The first 128 entries go to addresses 0-127 directly; every later entry is
+                    // mapped into the upper half. For example, entry 300 goes to address 300 % 128 +
+                    // 128 = 172 on page 1.
+                    I2CWrite((byte)(i < 128 ? i : i % 128 + 128), byte.Parse(msaTable.Rows[i][1].ToString(), System.Globalization.NumberStyles.HexNumber));
+
+                }
+            }
+            catch (Exception ex)
+            {
+                // A write the module did not take stops the loop; the monitor still resumes.
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             ResumeMonitor();
@@ -72,14 +89,15 @@ namespace QSFP_DD
             csvReader.ReadLine();
             csvReader.ReadLine();
             int j = 0;
-            // The file must hold at least 640 data rows after the headers, or ReadLine returns
-            // null and Split throws.
+            // The file must hold at least 640 data rows after the headers. A missing row counts
+            // as an empty one.
             for (int i = 0; i < 0 + 640; i++)
             {
-                line = csvReader.ReadLine().Split(',');
+                line = (csvReader.ReadLine() ?? "").Split(',');
                 // The second field is expected to carry a two-character prefix before the hex
-                // digits, which Remove(0, 2) strips. For example, "0x1F" becomes "1F".
-                msaTable.Rows[j][1] = line[1].Remove(0, 2);
+                // digits, which Remove(0, 2) strips. For example, "0x1F" becomes "1F". A row
+                // without it stores "", which the check below refuses as an invalid file.
+                msaTable.Rows[j][1] = line.Length > 1 && line[1].Length >= 2 ? line[1].Remove(0, 2) : "";
                 // Validation is per row, so rows stored before a bad row stay changed in msaTable
                 // when the method returns.
                 if (!int.TryParse(msaTable.Rows[j][1].ToString(), System.Globalization.NumberStyles.HexNumber, provider, out n))
@@ -400,11 +418,13 @@ namespace QSFP_DD
         }
 
         /// <summary>
-        /// Writes one byte of the selected module.
+        /// Writes one byte of the selected module. A write the module does not take throws, so the
+        /// handler that called it reports it.
         /// </summary>
         private void I2CWrite(int register, int value)
         {
-            connection.I2CWrite((byte)register, (byte)value);
+            if (!connection.I2CWrite((byte)register, (byte)value))
+                throw new IOException("The module did not take the write of register " + register + ".");
         }
 
         /// <summary>

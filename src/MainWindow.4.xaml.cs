@@ -427,8 +427,10 @@ namespace QSFP_DD
             }
             catch (Exception ex)
             {
-                // Any failure, whether I/O, I2C or indexing, is reported only by its message, and
-                // monitoring is restarted.
+                // Any failure, whether I/O, I2C or indexing, is reported by its message, the rows
+                // written so far are flushed and the file is closed, and monitoring is restarted.
+                if (sGrid != null)
+                    sGrid.Close();
                 System.Windows.MessageBox.Show(ex.Message);
                 ResumeMonitor();
             }

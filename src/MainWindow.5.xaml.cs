@@ -139,6 +139,8 @@ namespace QSFP_DD
                 b_startLog6.IsEnabled = true;
                 b_startLog7.IsEnabled = true;
                 b_startLog8.IsEnabled = true;
+                // The samples taken so far can be written to a log file.
+                b_LogFile_all.IsEnabled = true;
 
                 this.isLogging = false;
             }
@@ -489,17 +491,18 @@ namespace QSFP_DD
         }
 
         /// <summary>
-        /// An empty box returns early and keeps the previous tempDiff, so the field can be cleared
-        /// while typing without a reset.
+        /// An empty box, or text that is not yet a number such as a lone minus sign, returns early
+        /// and keeps the previous tempDiff, so the field can be edited without a reset.
         /// </summary>
         void txt_tempDiff_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            if (txt_tempDiff.Text == "")
+            double typed;
+            if (!double.TryParse(txt_tempDiff.Text, out typed))
             {
                 return;
             }
             // The fraction is truncated toward zero: 2.7 becomes 2 and -2.7 becomes -2.
-            tempDiff = (int)Convert.ToDouble(txt_tempDiff.Text);
+            tempDiff = (int)typed;
         }
 
 

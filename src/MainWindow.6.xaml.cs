@@ -51,13 +51,13 @@ namespace QSFP_DD
         private void R_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // A failure anywhere below (a non-rectangle sender, or an error thrown by a bus read
-            // or write) jumps straight to the empty catch. Nothing is shown to the user, and the
-            // lines after the failing call are not run.
+            // or write) jumps straight to the catch, which resumes monitoring and shows the error.
+            // The lines after the failing call are not run.
             try
             {
                 // Monitoring is paused so that no other register traffic runs between the read,
-                // the write and the read-back of a toggle. It is resumed only at the end of the
-                // try block.
+                // the write and the read-back of a toggle. It is resumed at the end of the try
+                // block, or in the catch.
                 PauseMonitor();
 
                 //create variable for stock the actual value of power control
@@ -693,12 +693,13 @@ namespace QSFP_DD
                           // updated, so that handler must not rely on either of them.
                           btn_refresh_Click(null, null);
                          
-                         // Monitoring resumes only if every step above completed. An exception
-                         // skips this line because the catch does not resume.
                          ResumeMonitor();
              }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                ResumeMonitor();
+                System.Windows.MessageBox.Show(ex.Message, "QSFP-DD-CNT Gen2", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
       }
         #endregion
         }

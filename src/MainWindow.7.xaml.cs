@@ -48,7 +48,7 @@ namespace QSFP_DD
                     // Each key must appear exactly as written in numarray. The lookup uses the
                     // array element itself, so exact double equality holds. A step in the array
                     // with no key here throws KeyNotFoundException before I2CWrite, and the catch
-                    // hides it.
+                    // reports it.
                     dicDEC.Add(0, 0);
                     // Each code is a bitmask, one bit per pad: 1 is Pad12, 2 is Pad8, 4 is Pad9, 8
                     // is Pad7 and 16 is Pad6. For example, 16 lights Pad6 alone and 19 = 16 + 2 +
@@ -96,11 +96,12 @@ namespace QSFP_DD
                     I2CWrite(84, dicDEC[num_reference]);
                     ResumeMonitor();
 
+                    // topPower4 stores the snapped step, not the raw input. It is set first, since
+                    // the text change computes the totals from it.
+                    topPower4 = num_reference;
                     // The box is rewritten with the snapped step rather than the typed value, so
                     // it shows what was actually sent. For example, typing 3.0 shows 2.82.
                     txt_t4.Text = num_reference.ToString();
-                    // topPower4 stores the snapped step, not the raw input.
-                    topPower4 = num_reference;
 
                     // The cases listed first are codes that dicDEC never produces. Every other
                     // case sets the clik flags and pad fills for all five pads, so nothing from
@@ -296,8 +297,10 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -310,7 +313,7 @@ namespace QSFP_DD
             {
                 if (e.Key == Key.Return)
                 {
-                    // Non-numeric text throws here and is silently ignored by the catch.
+                    // Non-numeric text throws here and the catch reports it.
                     double NAVE = Convert.ToDouble(txt_t3.Text);
                     if (NAVE < 0 || NAVE > 6.04)
                     {
@@ -360,8 +363,8 @@ namespace QSFP_DD
                     ResumeMonitor();
 
                     // Shows the snapped step, and topPower3 keeps that same value.
-                    txt_t3.Text = num_reference.ToString();
                     topPower3 = num_reference;
+                    txt_t3.Text = num_reference.ToString();
 
                     // Every case sets all four flags and fills, so the display always matches the
                     // latest code.
@@ -481,8 +484,10 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -495,7 +500,7 @@ namespace QSFP_DD
             {
                 if (e.Key == Key.Return)
                 {
-                    // Non-numeric text throws here. The catch swallows it and no write happens.
+                    // Non-numeric text throws here. The catch reports it and no write happens.
                     double NHtop = Convert.ToDouble(txt_t2.Text);
 
                     if (NHtop < 0 || NHtop > 4.43)
@@ -540,8 +545,8 @@ namespace QSFP_DD
                     ResumeMonitor();
 
                     // The box and topPower2 both take the snapped step.
-                    txt_t2.Text = num_reference.ToString();
                     topPower2 = num_reference;
+                    txt_t2.Text = num_reference.ToString();
 
                     switch (dicDEC[num_reference])
                     {
@@ -599,8 +604,10 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -613,7 +620,7 @@ namespace QSFP_DD
             {
                 if (e.Key == Key.Return)
                 {
-                    // Non-numeric text throws and is silently ignored by the catch.
+                    // Non-numeric text throws and the catch reports it.
                     double NHbot = Convert.ToDouble(txt_b2.Text);
                     if (NHbot < 0 || NHbot > 4.43)
                     {
@@ -655,8 +662,8 @@ namespace QSFP_DD
                     ResumeMonitor();
 
                     // The box and bottomPower2 take the snapped step.
-                    txt_b2.Text = num_reference.ToString();
                     bottomPower2 = num_reference;
+                    txt_b2.Text = num_reference.ToString();
 
                     switch (dicDEC[num_reference])
                     {
@@ -712,7 +719,11 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         /// <summary>
         /// Enter handler for txt_b3, writing register 86. There are only two steps, 0 and 1.61, and
@@ -724,7 +735,7 @@ namespace QSFP_DD
             {
                 if (e.Key == Key.Return)
                 {
-                    // Non-numeric text throws here and the catch swallows it.
+                    // Non-numeric text throws here and the catch reports it.
                     double NAVE = Convert.ToDouble(txt_b3.Text);
                     if (NAVE < 0 || NAVE > 1.61)
                     {
@@ -754,8 +765,8 @@ namespace QSFP_DD
                     ResumeMonitor();
 
                     // The box and bottomPower3 take the snapped step.
-                    txt_b3.Text = num_reference.ToString();
                     bottomPower3 = num_reference;
+                    txt_b3.Text = num_reference.ToString();
                     switch (dicDEC[num_reference])
                     {
                         #region 0
@@ -774,7 +785,11 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         /// <summary>
         /// Enter handler for txt_b4, writing register 87. The code bits map as 1 is Pad13, 2 is
@@ -786,7 +801,7 @@ namespace QSFP_DD
             {
                 if (e.Key == Key.Return)
                 {
-                    // Non-numeric text throws here and is silently ignored.
+                    // Non-numeric text throws here and the catch reports it.
                     double NAVE = Convert.ToDouble(txt_b4.Text);
                     if (NAVE < 0 || NAVE > 4.03)
                     {
@@ -831,8 +846,8 @@ namespace QSFP_DD
                     ResumeMonitor();
 
                     // The box and bottomPower4 take the snapped step.
-                    txt_b4.Text = num_reference.ToString();
                     bottomPower4 = num_reference;
+                    txt_b4.Text = num_reference.ToString();
 
                     switch (dicDEC[num_reference])
                     {
@@ -888,7 +903,11 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         /// <summary>
         /// Enter handler for txt_t1, writing register 88. Code bit 1 drives Pad26 and bit 2 drives
@@ -900,7 +919,7 @@ namespace QSFP_DD
             {
                 if (e.Key == Key.Return)
                 {
-                    // Non-numeric text throws and the catch swallows it, so nothing is written.
+                    // Non-numeric text throws and the catch reports it, so nothing is written.
                     double NL = Convert.ToDouble(txt_t1.Text);
                     if (NL < 0 || NL > 2.42)
                     {
@@ -941,9 +960,9 @@ namespace QSFP_DD
                     ResumeMonitor();
 
                     // Shows the snapped step, and topPower1 keeps the same value.
-                    txt_t1.Text = num_reference.ToString();
-
                     topPower1 = num_reference;
+
+                    txt_t1.Text = num_reference.ToString();
 
                     switch (dicDEC[num_reference])
                     {
@@ -972,7 +991,11 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         #endregion
     }

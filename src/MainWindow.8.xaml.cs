@@ -58,8 +58,9 @@ namespace QSFP_DD
                     I2CWrite(0x59, valuesCorresp[minValue]);
                     ResumeMonitor();
 
-                    txt_b1.Text = minValue.ToString();
+                    // bottomPower1 is set first: the text change computes the totals from it.
                     bottomPower1 = minValue;
+                    txt_b1.Text = minValue.ToString();
                     // These cases mirror the register bits so the pads show the written state
                     // before the refresh. Code 3 lights both pads.
                     switch (valuesCorresp[minValue])
@@ -91,8 +92,10 @@ namespace QSFP_DD
                     btn_refresh_Click(null, null);
                 }
             }
-            catch (Exception )
+            catch (Exception ex)
             {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -460,7 +463,13 @@ namespace QSFP_DD
                   
                 ResumeMonitor();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                // The box goes back to the state the module still holds.
+                chk_powerOverride.IsChecked = !chk_powerOverride.IsChecked;
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "QDD_TL", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         private void chk_autoVCC_Click(object sender, RoutedEventArgs e)
         {

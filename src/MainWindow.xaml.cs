@@ -243,26 +243,34 @@ namespace QSFP_DD
             msaTable.Rows[e.RowIndex][e.ColumnIndex] = msaGrid[e.ColumnIndex, e.RowIndex].Value.ToString();
             if (e.ColumnIndex == 1)
             {
-                // Column 1 holds hex text. Int32.Parse with HexNumber throws on non-hex input, and
-                // no handler here catches it. Convert.ToChar then gives the ASCII column from the
-                // same value.
-                msaGrid[2, e.RowIndex].Value = Int32.Parse(msaTable.Rows[e.RowIndex][e.ColumnIndex].ToString(), NumberStyles.HexNumber);
-                msaGrid[3, e.RowIndex].Value = Convert.ToChar(Int32.Parse(msaTable.Rows[e.RowIndex][e.ColumnIndex].ToString(), NumberStyles.HexNumber));
-                // The monitor is paused so its own bus traffic cannot interleave between the page
-                // select and the data write. It must be resumed on every path that pauses it.
-                PauseMonitor();
-                int addressToBeChanged = 0;
-                addressToBeChanged = e.RowIndex;
-                // Every row after the lower page selects its page first, by writing to byte 127.
-                // Rows 256..383 write page 256 / 128 - 1 = 1 before their own byte.
-                if (addressToBeChanged >= 128)
+                try
                 {
-                    I2CWrite(127, addressToBeChanged / 128 - 1);
+                    // Column 1 holds hex text. Int32.Parse with HexNumber throws on non-hex input,
+                    // and the catch below reports it. Convert.ToChar then gives the ASCII column
+                    // from the same value.
+                    msaGrid[2, e.RowIndex].Value = Int32.Parse(msaTable.Rows[e.RowIndex][e.ColumnIndex].ToString(), NumberStyles.HexNumber);
+                    msaGrid[3, e.RowIndex].Value = Convert.ToChar(Int32.Parse(msaTable.Rows[e.RowIndex][e.ColumnIndex].ToString(), NumberStyles.HexNumber));
+                    // The monitor is paused so its own bus traffic cannot interleave between the page
+                    // select and the data write. It must be resumed on every path that pauses it.
+                    PauseMonitor();
+                    int addressToBeChanged = 0;
+                    addressToBeChanged = e.RowIndex;
+                    // Every row after the lower page selects its page first, by writing to byte 127.
+                    // Rows 256..383 write page 256 / 128 - 1 = 1 before their own byte.
+                    if (addressToBeChanged >= 128)
+                    {
+                        I2CWrite(127, addressToBeChanged / 128 - 1);
+                    }
+                    // Rows past the lower page map to upper-memory offsets 128..255: row 300 goes to
+                    // offset 300 % 128 + 128 = 172. Row 128 gives 128, not 0.
+                    I2CWrite(addressToBeChanged < 128 ? addressToBeChanged : addressToBeChanged % 128 + 128, StringIntoValue(msaGrid[1, addressToBeChanged].Value.ToString()));
+                    ResumeMonitor();
                 }
-                // Rows past the lower page map to upper-memory offsets 128..255: row 300 goes to
-                // offset 300 % 128 + 128 = 172. Row 128 gives 128, not 0.
-                I2CWrite(addressToBeChanged < 128 ? addressToBeChanged : addressToBeChanged % 128 + 128, StringIntoValue(msaGrid[1, addressToBeChanged].Value.ToString()));
-                ResumeMonitor();
+                catch (Exception ex)
+                {
+                    ResumeMonitor();
+                    MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 
@@ -274,9 +282,9 @@ namespace QSFP_DD
                 if (e.ColumnIndex == 1)
                 {
                     string s = msaTable.Rows[e.RowIndex][1].ToString();
-                    // Only the first two characters are kept. A shorter string makes Remove throw,
-                    // and the empty catch below swallows that, so nothing is written.
-                    s = s.Remove(2, s.Length - 2);
+                    // Only the first two characters are kept; a shorter entry stays as it is.
+                    if (s.Length > 2)
+                        s = s.Remove(2, s.Length - 2);
                     msaTable.Rows[e.RowIndex][1] = s;
                     byte value = 0;
                     // Input that does not parse as one hex byte falls back to "00", and that value
@@ -288,32 +296,35 @@ namespace QSFP_DD
                     }
                     msaTable.Rows[e.RowIndex][1] = s;
                     msaGrid[2, e.RowIndex].Value = Int32.Parse(msaTable.Rows[e.RowIndex][1].ToString(), NumberStyles.HexNumber);
-                    msaGrid[3, e.RowIndex].Value = Convert.ToChar(msaTable.Rows[e.RowIndex][2]).ToString();
+                    msaGrid[3, e.RowIndex].Value = Convert.ToChar(value).ToString();
 
-                    // The warning does not return, so the write below is still tried when no
-                    // device is connected.
+                    // Nothing is written when no device is connected.
                     if (!connection.IsConnected())
                     {
                         MessageBox.Show("Please connect to the device.", "Error connecting", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
                     }
                     PauseMonitor();
 
                     int addressToBeChanged = 0;
                     addressToBeChanged = e.RowIndex;
-                    if (addressToBeChanged % 128 == 0 && addressToBeChanged != 0)
+                    if (addressToBeChanged >= 128)
                     {
                         I2CWrite(127, addressToBeChanged / 128 - 1);
                     }
 
-                    // This handler reads the value from dgv_MemoryContent, while the conversions
-                    // above read msaTable and write msaGrid. It uses the same row-to-address
+                    // The checked value is written, with the same page select and row-to-address
                     // mapping as msaGrid_CellValueChanged.
-                    I2CWrite(addressToBeChanged < 128 ? addressToBeChanged : addressToBeChanged % 128 + 128, StringIntoValue(dgv_MemoryContent.DataGridView[1, addressToBeChanged].Value.ToString()));
+                    I2CWrite(addressToBeChanged < 128 ? addressToBeChanged : addressToBeChanged % 128 + 128, value);
                    
                     ResumeMonitor();
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ResumeMonitor();
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
         }
 
